@@ -57,8 +57,8 @@ namespace Launcher176
             else
             {
                 InitializeComponent();
-                StartServerCheck();
                 InitUI();
+                StartServerCheck();
                 StartLoginCheck();
 
                 this.Load += async (s, e) =>
