@@ -119,7 +119,7 @@ namespace Launcher176.Tests
         [Fact]
         public void PlayButtonStaysGreyWhenClientCannotBeUpdated()
         {
-            string blocked = Path.Combine(standIns.LauncherDir, "Skin.dat");
+            string blocked = Path.Combine(Application.StartupPath, "Skin.dat");
             using (MainForm form = OpenReady())
             {
                 // Một thư mục trùng tên file client: không ghi được file

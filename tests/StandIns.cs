@@ -13,17 +13,19 @@ namespace Launcher176.Tests
 {
     // Starts the stand-ins of stubs/ for the tests: the launcher host (reached through http_proxy),
     // the game server on 8484, and the game client and Updater.exe stand-ins beside Launcher176.exe.
+    // In this process Application.StartupPath is the test host's folder: the client files that
+    // Updater writes there are removed at the end.
     public class StandIns : IDisposable
     {
         public readonly string Root;
-        public readonly string LauncherDir = Application.StartupPath;
+        public readonly string LauncherDir = AppDomain.CurrentDomain.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar);
         private readonly int port;
         private readonly string tokens = Path.GetTempFileName();
         private Process host, gameServer;
 
         public StandIns()
         {
-            Root = AppDomain.CurrentDomain.BaseDirectory;
+            Root = LauncherDir;
             while (!File.Exists(Path.Combine(Root, "stubs", "host.py")))
                 Root = Path.GetDirectoryName(Root);
 
@@ -88,6 +90,11 @@ namespace Launcher176.Tests
 
         public void Dispose()
         {
+            string client = HostFile("client");
+            foreach (string file in Directory.GetFiles(client))
+                File.Delete(Path.Combine(Application.StartupPath, Path.GetFileName(file)));
+            foreach (string folder in Directory.GetDirectories(client))
+                Directory.Delete(Path.Combine(Application.StartupPath, Path.GetFileName(folder)), true);
             Stop(host);
             Stop(gameServer);
         }

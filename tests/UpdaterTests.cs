@@ -25,8 +25,8 @@ namespace Launcher176.Tests
         [Fact]
         public void FetchesMissingAndChangedClientFiles()
         {
-            string missing = Path.Combine(standIns.LauncherDir, "Skin.dat");
-            string changed = Path.Combine(standIns.LauncherDir, "Data", "Base.dat");
+            string missing = Path.Combine(Application.StartupPath, "Skin.dat");
+            string changed = Path.Combine(Application.StartupPath, "Data", "Base.dat");
             File.Delete(missing);
             Directory.CreateDirectory(Path.GetDirectoryName(changed));
             File.WriteAllText(changed, "old");
