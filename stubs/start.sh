@@ -14,4 +14,4 @@ python3 "$root/stubs/gameserver.py" & game=$!
 trap 'kill $host $game 2>/dev/null' EXIT
 cd "$out"
 [ -n "${DISPLAY:-}" ] || xvfb=(xvfb-run -a)
-http_proxy="http://127.0.0.1:$port" MONO_IOMAP=all "${xvfb[@]}" mono Launcher176.exe
+http_proxy="http://127.0.0.1:$port" "${xvfb[@]}" mono Launcher176.exe
