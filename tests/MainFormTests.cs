@@ -69,6 +69,42 @@ namespace Launcher176.Tests
             }
         }
 
+        // Bấm link như người dùng; Mono không mở được link bằng shell nên hộp thoại lỗi hiện ra:
+        // đọc nội dung của nó rồi đóng lại
+        private static string ClickLink(LinkLabel label, int index)
+        {
+            string shown = null;
+            using (var timer = new Timer { Interval = 200 })
+            {
+                timer.Tick += (s, e) =>
+                {
+                    Form box = null;
+                    foreach (Form open in Application.OpenForms)
+                        if (open.GetType().Name == "MessageBoxForm") box = open;
+                    if (box == null) return;
+                    shown = (string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box);
+                    box.Close();
+                };
+                timer.Start();
+                typeof(LinkLabel).GetMethod("OnLinkClicked", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Invoke(label, new object[] { new LinkLabelLinkClickedEventArgs(label.Links[index]) });
+            }
+            return shown;
+        }
+
+        [Fact]
+        public void ClickedLinkIsOpenedWithItsUrl()
+        {
+            using (MainForm form = OpenReady())
+            {
+                foreach (string field in new[] { "lblLeftInfo", "lblRightInfo" })
+                {
+                    LinkLabel label = Get<LinkLabel>(form, field);
+                    Assert.Equal("Không thể mở link: " + label.Links[1].LinkData, ClickLink(label, 1));
+                }
+            }
+        }
+
         [Fact]
         public void NoticesAndGuideShowErrorWhenHostIsUnreachable()
         {
