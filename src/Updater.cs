@@ -38,7 +38,6 @@ namespace Launcher176
                         {
                             lblStatus.Text = $"Đang tải {relativePath} ({i + 1}/{lines.Length})...";
                             if (lblFile != null) lblFile.Text = relativePath;
-                            if (fileProgressBar != null) fileProgressBar.Value = 0;
 
                             byte[] data = await client.GetByteArrayAsync(BaseUrl + "client/" + relativePath);
                             if (GetMd5(data) != md5)

@@ -97,6 +97,7 @@ namespace Launcher176.Tests
                 Directory.Delete(Path.Combine(Application.StartupPath, Path.GetFileName(folder)), true);
             Stop(host);
             Stop(gameServer);
+            File.Delete(tokens);
         }
     }
 
