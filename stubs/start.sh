@@ -3,7 +3,7 @@
 # Launcher176.exe and runs the launcher against them (under xvfb-run where there is no display).
 set -e
 root=$(cd "$(dirname "$0")/.." && pwd)
-port=${HOST_PORT:-18176}
+port=18176
 out="$root/src/bin/Debug/net48"
 dotnet build "$root/src" -v q -nologo
 bash "$root/stubs/exes.sh" "$out"
