@@ -575,12 +575,12 @@ namespace Launcher176
                     File.WriteAllBytes(tempFile, data);
                 }
 
-                // Ghi phiên bản mới
-                File.WriteAllText(versionFile, newVersion.ToString());
-
                 // Đảm bảo Updater.exe tồn tại
                 if (!File.Exists(updaterFile))
                     throw new Exception("Không tìm thấy " + updaterFile);
+
+                // Ghi phiên bản mới
+                File.WriteAllText(versionFile, newVersion.ToString());
 
                 // Chạy Updater
                 StartUpdate();
@@ -640,9 +640,9 @@ namespace Launcher176
 
         private void InitUIForPreview()
         {
-            // Triggers the internal UI setup from MainForm
+            // Triggers the internal UI setup from MainForm, unless MainForm's constructor already ran it
             var method = typeof(MainForm).GetMethod("InitUI", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-            method?.Invoke(this, null);
+            if (Controls.Count == 0) method?.Invoke(this, null);
         }
 
         private void InitializeComponent()

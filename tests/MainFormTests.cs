@@ -175,6 +175,15 @@ namespace Launcher176.Tests
         }
 
         [Fact]
+        public void PreviewFormLaysOutTheUiOnce()
+        {
+            using (var form = new PreviewForm())
+            {
+                Assert.Single(form.Controls.Find("btnEnterGame", false));
+            }
+        }
+
+        [Fact]
         public void RedXClosesTheLauncher()
         {
             MainForm form = OpenReady();
