@@ -7,7 +7,7 @@ port=18176
 out="$root/src/bin/Debug/net48"
 dotnet build "$root/src" -v q -nologo
 bash "$root/stubs/exes.sh" "$out"
-# The installed launcher's version: delete version.txt from $out to be offered the self-update.
+# The installed launcher's version: put 0 in $out/version.txt to be offered the self-update.
 [ -f "$out/version.txt" ] || head -n 1 "$root/stubs/host/version_launcher.txt" > "$out/version.txt"
 python3 "$root/stubs/host.py" "$port" "$out/tokens.txt" & host=$!
 python3 "$root/stubs/gameserver.py" & game=$!
