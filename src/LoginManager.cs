@@ -9,7 +9,7 @@ namespace Launcher176
     {
         private const string CheckLoginUrl = "http://launcher-host.example/launcher/checklogin";
 
-        // ✅ Gửi token phiên đã lưu (session.dat) lên host, lưu lại token host trả về
+        // Gửi token phiên đã lưu (session.dat) lên host, lưu lại token host trả về
         public async Task<bool> SendCheckLogin()
         {
             try

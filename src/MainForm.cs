@@ -266,7 +266,7 @@ namespace Launcher176
             this.Controls.Add(progressBar);
 
             // -----------------------------
-            // 🔴 Thêm nút X (đóng launcher)
+            // Thêm nút X (đóng launcher)
             // -----------------------------
             Button btnClose = new Button
             {
@@ -508,7 +508,7 @@ namespace Launcher176
             }
         }
 
-        // ✅ Kiểm tra version.txt và tự update launcher nếu cần
+        // Kiểm tra version.txt và tự update launcher nếu cần
         private async Task CheckLauncherVersion()
         {
             string versionUrl = "http://launcher-host.example/launcher/version_launcher.txt";
@@ -559,7 +559,7 @@ namespace Launcher176
             internal static extern int SendMessage(IntPtr hWnd, int Msg, int wParam, int lParam);
         }
 
-        // ✅ Update launcher
+        // Update launcher
         private async Task UpdateLauncher(string url, int newVersion, string versionFile)
         {
             string tempFile = "Launcher_new.exe";

@@ -12,7 +12,7 @@ namespace Launcher176
     {
         private const string BaseUrl = "http://launcher-host.example/launcher/";
 
-        // ✅ Tải các file client bị thiếu hoặc sai MD5 theo danh sách files.txt (định dạng md5sum)
+        // Tải các file client bị thiếu hoặc sai MD5 theo danh sách files.txt (định dạng md5sum)
         public async Task<bool> CheckAndUpdateAsync(ProgressBar progressBar, Label lblStatus, Label lblFile, ProgressBar fileProgressBar)
         {
             try
