@@ -142,7 +142,7 @@ namespace Launcher176
             Size = new Size(900, 500);
             StartPosition = FormStartPosition.CenterScreen;
 
-            int marginInFormLeft = 10;
+            int margin = 10;
             int marginBottom = 60;
 
             this.FormBorderStyle = FormBorderStyle.None;
@@ -154,8 +154,8 @@ namespace Launcher176
 
             pnlLeft = new Panel
             {
-                Location = new Point(marginInFormLeft, marginInFormLeft),
-                Size = new Size(400, this.ClientSize.Height - 2 * marginInFormLeft - marginBottom),
+                Location = new Point(margin, margin),
+                Size = new Size(400, this.ClientSize.Height - 2 * margin - marginBottom),
                 BackColor = Color.Transparent,
                 BorderStyle = BorderStyle.None
             };
@@ -210,8 +210,8 @@ namespace Launcher176
 
             pnlRightInfo = new Panel
             {
-                Size = new Size(460, this.ClientSize.Height - 2 * marginInFormLeft - marginBottom),
-                Location = new Point(pnlLeft.Right + marginInFormLeft, marginInFormLeft),
+                Size = new Size(460, this.ClientSize.Height - 2 * margin - marginBottom),
+                Location = new Point(pnlLeft.Right + margin, margin),
                 BackColor = Color.Transparent,
                 BorderStyle = BorderStyle.None
             };
@@ -250,16 +250,16 @@ namespace Launcher176
                 ForeColor = Color.White,
                 Font = new Font("Segoe UI", 10),
                 AutoSize = true,
-                Location = new Point(marginInFormLeft, this.ClientSize.Height - marginBottom),
+                Location = new Point(margin, this.ClientSize.Height - marginBottom),
                 BackColor = Color.Transparent
             };
             this.Controls.Add(lblStatus);
 
             progressBar = new ProgressBar
             {
-                Width = this.ClientSize.Width - 2 * marginInFormLeft,
+                Width = this.ClientSize.Width - 2 * margin,
                 Height = 8,
-                Location = new Point(marginInFormLeft, this.ClientSize.Height - 15),
+                Location = new Point(margin, this.ClientSize.Height - 15),
                 Value = 0,
                 Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right
             };
