@@ -449,8 +449,7 @@ namespace Launcher176
                             foreach (Match match in matches)
                             {
                                 int linkIndex = currentIndex + match.Index;
-                                int linkLength = match.Length;
-                                lblRightInfo.Links.Add(linkIndex, linkLength, match.Value);
+                                lblRightInfo.Links.Add(linkIndex, match.Length, match.Value);
                             }
 
                             currentIndex += line.Length + Environment.NewLine.Length;
