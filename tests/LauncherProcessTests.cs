@@ -32,6 +32,8 @@ namespace Launcher176.Tests
             {
                 if (!launcher.HasExited) launcher.Kill();
             }
+            // exe được launcher chạy có thể ghi started.txt sau khi launcher đã thoát
+            StandIns.Until(() => File.Exists(Path.Combine(dir, "started.txt")));
         }
 
         [Fact]
